@@ -1,0 +1,10 @@
+namespace EquipmentSet
+{
+	public interface IModelEventObserver
+	{
+		/// <summary>
+		/// Receives model events; the view side has its own Raise taking IViewEvent.
+		/// </summary>
+		void Raise(ModelEvent ev);
+	}
+}

@@ -1,0 +1,34 @@
+using UnityEngine;
+
+public class UI_GalleryRoomList : MonoBehaviour {
+
+  [SerializeField] private GameObject itemPrefab;
+  [SerializeField] private UIGrid m_grid;
+
+  public void Open( System.Action<int> onButton, int currentRoomNo ) {
+    gameObject.SetActive( true );
+
+    CreateGalleryRoomItems( onButton, currentRoomNo );
+  }
+
+
+  void CreateGalleryRoomItems( System.Action<int> onButton, int currentRoomNo ) {
+    int n = GlobalDataManager.I.m_Player.town.roomMaxNo;
+    // Rooms run 0 to roomMaxNo inclusive, all on one line; roomMaxNo 3 gives four buttons.
+    m_grid.maxPerLine = n + 1;
+    for ( int i = 0; i < n + 1; i++ ) {
+      GameObject item = Instantiate( itemPrefab ) as GameObject;
+      item.transform.parent = m_grid.transform;
+      // Setting parent keeps world transform, so local position and scale are reset.
+      item.transform.localPosition = new Vector3( 0.0f, 0.0f, 0.0f );
+      item.transform.localScale = new Vector3( 1.0f, 1.0f, 1.0f );
+      item.GetComponent<UI_GalleryRoomListItem>().Open(
+          i, i == currentRoomNo, onButton );
+    }
+    m_grid.Reposition();
+  }
+
+  private void OnClickClose() {
+    gameObject.SetActive( false );
+  }
+}
