@@ -1,0 +1,185 @@
+// The example's jobs: each calls the game's code the way its caller would, with input.json's
+// section of the same name.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.Json;
+using UnityEngine;
+
+public partial class Jobs
+{
+	private readonly JsonElement m_Input;
+
+	public Jobs(JsonElement input)
+	{
+		m_Input = input;
+	}
+
+	public void Run(string name)
+	{
+		var method = GetType().GetMethod(char.ToUpper(name[0]) + name.Substring(1));
+		if (method == null) {
+			Console.WriteLine("unknown job: " + name);
+			return;
+		}
+		JsonElement section;
+		m_Input.TryGetProperty(name, out section);
+		method.Invoke(this, new object[] { section });
+	}
+
+	private static Vector3 ToVector3(JsonElement e)
+	{
+		return new Vector3(e[0].GetSingle(), e[1].GetSingle(), e.GetArrayLength() > 2 ? e[2].GetSingle() : 0f);
+	}
+
+	/// <summary>An operation that no operator handles.</summary>
+	private class WaitOperation : Operation { }
+
+	// 1. Operator.ExecuteOperations: the events around a batch, ignoring, an unhandled operation.
+	public void Operations(JsonElement input)
+	{
+		var obj = new GameObject("Player");
+		obj.AddComponent<Player>();
+		var opr = obj.AddComponent<PlayerOperator>();
+		EngineLoop.Frame();
+		opr.OperationsExecuting += (s, e) => Console.WriteLine("Executing: " + e.Operations.Length + " operation(s)");
+		opr.OperationsExecuted += (s, e) => Console.WriteLine("Executed: " + e.Operations.Length + " operation(s)");
+		opr.OperationsIgnored += (s, e) => Console.WriteLine("Ignored: " + e.Operations.Length + " operation(s)");
+
+		foreach (JsonElement batch in input.GetProperty("batches").EnumerateArray()) {
+			opr.IgnoreOperations = batch.GetProperty("ignore").GetBoolean();
+			var ops = new List<Operation>();
+			foreach (JsonElement op in batch.GetProperty("operations").EnumerateArray()) {
+				if (op.GetProperty("type").GetString() == "move") {
+					Vector3 d = ToVector3(op.GetProperty("direction"));
+					ops.Add(new MoveOperation(d.x, d.y, d.z, op.GetProperty("speed").GetSingle()));
+				} else {
+					ops.Add(new WaitOperation());
+				}
+			}
+			Console.WriteLine("batch of " + ops.Count + (opr.IgnoreOperations ? ", ignoring" : string.Empty));
+			opr.ExecuteOperations(ops.ToArray());
+		}
+		UnityEngine.Object.Destroy(obj);
+		EngineLoop.Frame();
+	}
+
+	// 2. PlayerOperator + MoveOperation: the player walks to position + direction x speed.
+	public void Move(JsonElement input)
+	{
+		var obj = new GameObject("Player");
+		obj.transform.position = ToVector3(input.GetProperty("start"));
+		Player player = obj.AddComponent<Player>();
+		var opr = obj.AddComponent<PlayerOperator>();
+		EngineLoop.Frame();
+
+		Vector3 d = ToVector3(input.GetProperty("direction"));
+		opr.ExecuteOperations(new MoveOperation(d.x, d.y, d.z, input.GetProperty("speed").GetSingle()));
+		Console.WriteLine("from " + obj.transform.position + " to " + player.TargetPosition + ", facing " + player.TargetRotate.eulerAngles);
+		for (int frame = 1; player.IsMoving && frame < 1000; frame++) {
+			EngineLoop.Frame();
+			if (frame % 5 == 0 || !player.IsMoving) {
+				Console.WriteLine("frame " + frame + ": " + obj.transform.position + " rotation " + obj.transform.rotation.eulerAngles);
+			}
+		}
+		UnityEngine.Object.Destroy(obj);
+		EngineLoop.Frame();
+	}
+
+	// 3. The log handlers: a stream, a file and the console.
+	public void Log(JsonElement input)
+	{
+		var stream = new MemoryStream();
+		string file = input.GetProperty("file").GetString();
+		var handlers = new LogHandler[] {
+			new StreamHandler(stream, new UTF8Encoding(false)),
+			new FileHandler(file, FileMode.Create, new UTF8Encoding(false)),
+			new UnityConsoleHandler(),
+		};
+		foreach (JsonElement r in input.GetProperty("records").EnumerateArray()) {
+			var record = new LogRecord((LogLevel)Enum.Parse(typeof(LogLevel), r.GetProperty("level").GetString()), r.GetProperty("message").GetString());
+			foreach (LogHandler handler in handlers) {
+				handler.Handle(record);
+			}
+			Console.WriteLine("stream now holds " + stream.Length + " bytes");
+		}
+		((StreamHandler)handlers[1]).Close();
+		Console.WriteLine("stream:");
+		Console.Write(Encoding.UTF8.GetString(stream.ToArray()));
+		Console.WriteLine("file " + file + ":");
+		Console.Write(File.ReadAllText(file));
+		((StreamHandler)handlers[0]).Close();
+	}
+
+	// 4. App.Path.
+	public void Path(JsonElement input)
+	{
+		Console.WriteLine("ExternalResources: " + App.Path.ExternalResources);
+		Console.WriteLine("PublishEventBanners: " + App.Path.PublishEventBanners);
+		Console.WriteLine("ProjectRoot: " + App.Path.ProjectRoot);
+		Console.WriteLine("AssetBundle.ImportDir: " + App.Path.AssetBundle.ImportDir);
+		Console.WriteLine("AssetBundle.ExportDir: " + App.Path.AssetBundle.ExportDir);
+	}
+
+	// 5. PlaneArea.CheckInsidePos, for points and for transforms.
+	public void Plane(JsonElement input)
+	{
+		Vector2[] polygon = input.GetProperty("polygon").EnumerateArray().Select(p => new Vector2(p[0].GetSingle(), p[1].GetSingle())).ToArray();
+		Transform[] corners = polygon.Select(p => new GameObject("Corner") { }.transform).ToArray();
+		for (int i = 0; i < polygon.Length; i++) {
+			corners[i].position = new Vector3(polygon[i].x, 5f, polygon[i].y);
+		}
+		foreach (JsonElement p in input.GetProperty("points").EnumerateArray()) {
+			var point = new Vector2(p[0].GetSingle(), p[1].GetSingle());
+			var check = new GameObject("Check").transform;
+			check.position = new Vector3(point.x, -3f, point.y);
+			Console.WriteLine(point + ": " + (PlaneArea.CheckInsidePos(polygon, point) ? "inside" : "outside")
+				+ ", as transforms " + (PlaneArea.CheckInsidePos(corners, check) ? "inside" : "outside"));
+			UnityEngine.Object.Destroy(check.gameObject);
+		}
+		foreach (Transform t in corners) {
+			UnityEngine.Object.Destroy(t.gameObject);
+		}
+		EngineLoop.Frame();
+	}
+
+	// 6. Player: the shield break ending, its effect, and passive skills by category.
+	public void Player(JsonElement input)
+	{
+		var obj = new GameObject("Player");
+		Player player = obj.AddComponent<Player>();
+		player.m_shieldType = (Player.ShieldType)Enum.Parse(typeof(Player.ShieldType), input.GetProperty("shieldType").GetString());
+		player.m_shieldLevel = input.GetProperty("shieldLevel").GetInt32();
+		player.IsShieldBreak = true;
+		player.ShieldBreakTime = input.GetProperty("shieldBreakTime").GetSingle();
+		player.onRecoveryShieldBreak = () => Console.WriteLine("onRecoveryShieldBreak called");
+		var effect = new GameObject("ShieldDisableEffect");
+		player.m_DisableGurdEffect = effect.AddComponent<EffectController>();
+		foreach (JsonElement skill in input.GetProperty("passiveSkills").EnumerateArray()) {
+			player.PassiveSkills.Add(new PassiveSkill((Refer.PassiveSkillCategory)Enum.Parse(typeof(Refer.PassiveSkillCategory), skill.GetString())));
+		}
+
+		Console.WriteLine(ShieldState(player));
+		for (int i = 1; i <= 2; i++) {
+			Console.WriteLine("RemoveShieldDisable #" + i);
+			player.RemoveShieldDisable();
+			Console.WriteLine(ShieldState(player));
+		}
+		Console.WriteLine("effect alive: " + (bool)effect);
+		player.DestroyShieldDisableEffect();
+		Console.WriteLine("DestroyShieldDisableEffect: effect alive: " + (bool)effect + ", field " + (player.m_DisableGurdEffect == null ? "cleared" : "set"));
+		foreach (Refer.PassiveSkillCategory category in Enum.GetValues(typeof(Refer.PassiveSkillCategory))) {
+			PassiveSkill found = player.GetPassiveSkill(category);
+			Console.WriteLine("GetPassiveSkill(" + category + "): " + (found == null ? "none" : "category " + found.Category));
+		}
+		UnityEngine.Object.Destroy(obj);
+		EngineLoop.Frame();
+	}
+
+	private static string ShieldState(Player p)
+	{
+		return "shield " + p.m_shieldType + " level " + p.m_shieldLevel + ", break " + p.IsShieldBreak + ", break time " + p.ShieldBreakTime;
+	}
+}

@@ -1,0 +1,10 @@
+namespace Refer
+{
+	public enum PassiveSkillCategory
+	{
+		NONE,
+		HP_UP,
+		ATTACK_UP,
+		DEFENSE_UP,
+	}
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public static class Util
+{
+    /// <summary>
+    /// The rotation looking along the direction; a zero direction gives no rotation.
+    /// </summary>
+    public static Quaternion LookRotation(Vector3 direction)
+    {
+        return Quaternion.LookRotation(direction);
+    }
+
+    /// <summary>
+    /// The z component of the cross product: positive when b turns counter-clockwise from a.
+    /// </summary>
+    public static float Cross(Vector2 a, Vector2 b)
+    {
+        return a.x * b.y - a.y * b.x;
+    }
+}
