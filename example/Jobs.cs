@@ -178,6 +178,13 @@ public partial class Jobs
 		EngineLoop.Frame();
 	}
 
+	// 7. The world map again, as a scene that leaves for it would open it.
+	public void World(JsonElement input)
+	{
+		Singleton<OutGameManager>.I.ChangeScene(OutGameManager.Scene.World, false);
+		EngineLoop.Run(1f);
+	}
+
 	private static string ShieldState(Player p)
 	{
 		return "shield " + p.m_shieldType + " level " + p.m_shieldLevel + ", break " + p.IsShieldBreak + ", break time " + p.ShieldBreakTime;

@@ -5,6 +5,7 @@
 //   click NAME [@K]  click the K-th (default first) active object of that name
 //   wait SECONDS     run that many seconds of frames
 //   show             print the active objects
+//   server stop|start stop the server stand-in, or start it again on the same address
 //   quit
 using System;
 using System.IO;
@@ -19,8 +20,19 @@ public static class Program
 		string dataFolder = args.Length > 0 ? args[0] : System.IO.Path.Combine("example", "data");
 		var input = JsonDocument.Parse(File.ReadAllText(System.IO.Path.Combine(dataFolder, "input.json"))).RootElement;
 		var jobs = new Jobs(input);
-		new GameObject("Bootstrap").AddComponent<Bootstrap>();
-		EngineLoop.Frame();
+		var server = new StubServer(System.IO.Path.Combine(dataFolder, "server"));
+		server.Start();
+		foreach (JsonProperty pref in JsonDocument.Parse(File.ReadAllText(System.IO.Path.Combine(dataFolder, "playerprefs.json"))).RootElement.EnumerateObject()) {
+			PlayerPrefs.SetString(pref.Name, pref.Value.GetString());
+		}
+
+		// The scene's first object, with the value its inspector would hold.
+		var boot = new GameObject("Bootstrap");
+		boot.SetActive(false);
+		boot.AddComponent<Bootstrap>().m_ServerUrl = server.Url;
+		boot.SetActive(true);
+		EngineLoop.RealTime = true;
+		EngineLoop.Run(1f);
 
 		string line;
 		while ((line = Console.ReadLine()) != null) {
@@ -46,6 +58,13 @@ public static class Program
 				case "show":
 					Console.Write(EngineLoop.Describe());
 					break;
+				case "server":
+					if (rest == "stop") {
+						server.Stop();
+					} else {
+						server.Start();
+					}
+					break;
 				case "quit":
 					return 0;
 				default:
@@ -59,7 +78,6 @@ public static class Program
 		return 0;
 	}
 
-	/// <summary>What the UI camera does on a tap: the object gets OnClick, if its collider takes it.</summary>
 	private static void Click(string rest)
 	{
 		int nth = 1;
@@ -68,18 +86,9 @@ public static class Program
 			nth = int.Parse(rest.Substring(at + 2));
 			rest = rest.Substring(0, at);
 		}
-		int seen = 0;
-		GameObject target = EngineLoop.Find(o => o.name == rest && ++seen == nth);
-		if (target == null) {
-			Console.WriteLine("no active object named " + rest);
-			return;
+		string refused = EngineLoop.Click(rest, nth);
+		if (refused != null) {
+			Console.WriteLine(refused);
 		}
-		Collider collider = target.GetComponent<Collider>();
-		if (collider != null && !collider.enabled) {
-			Console.WriteLine(rest + " does not take clicks");
-			return;
-		}
-		target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
-		EngineLoop.Frame();
 	}
 }

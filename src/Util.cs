@@ -17,4 +17,13 @@ public static class Util
     {
         return a.x * b.y - a.y * b.x;
     }
+
+    /// <summary>
+    /// Frees what the last screen left: unused assets, then the managed heap.
+    /// </summary>
+    public static void GCCollect()
+    {
+        Resources.UnloadUnusedAssets();
+        System.GC.Collect();
+    }
 }

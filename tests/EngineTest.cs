@@ -1,23 +1,56 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Each test starts from an empty scene with the game's managers, and sees what was logged.
+/// Each test starts from an empty scene with the game's managers, made by the bootstrap as the
+/// first scene would, and sees what was logged. Without a server the world map is not opened.
 /// </summary>
 public abstract class EngineTest : IDisposable
 {
 	protected readonly List<string> Logs = new List<string>();
 
-	protected EngineTest()
+	protected EngineTest(string serverUrl = null, string saveData = null)
 	{
 		EngineLoop.Reset();
+		PlayerPrefs.DeleteAll();
+		if (saveData != null) {
+			PlayerPrefs.SetString("CommonSaveData", saveData);
+		}
 		Application.logMessageReceived += OnLog;
-		new GameObject("Bootstrap").AddComponent<Bootstrap>();
+		var boot = new GameObject("Bootstrap");
+		boot.SetActive(false);
+		Bootstrap bootstrap = boot.AddComponent<Bootstrap>();
+		bootstrap.m_ServerUrl = serverUrl;
+		bootstrap.enabled = serverUrl != null;
+		boot.SetActive(true);
 		EngineLoop.Frame();
+	}
+
+	/// <summary>The sample data the example's server stand-in answers from.</summary>
+	protected static string SampleData(string name)
+	{
+		string dir = AppContext.BaseDirectory;
+		while (!Directory.Exists(System.IO.Path.Combine(dir, "example", "data"))) {
+			dir = System.IO.Path.GetDirectoryName(dir);
+		}
+		return System.IO.Path.Combine(dir, "example", "data", name);
+	}
+
+	protected static T Find<T>(string name, int nth = 1) where T : Component
+	{
+		int seen = 0;
+		GameObject obj = EngineLoop.Find(o => o.name == name && ++seen == nth);
+		return obj == null ? null : obj.GetComponent<T>();
+	}
+
+	protected static void Click(string name, int nth = 1)
+	{
+		Assert.Null(EngineLoop.Click(name, nth));
 	}
 
 	private void OnLog(string text, string stackTrace, LogType type)

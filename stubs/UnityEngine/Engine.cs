@@ -22,7 +22,11 @@ namespace UnityEngine
 		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
 		public static void LogError(object message) { Write(LogType.Error, message); }
 		public static void LogError(object message, Object context) { Write(LogType.Error, message); }
-		public static void LogException(Exception exception) { Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message); }
+		public static void LogException(Exception exception)
+		{
+			string at = exception.StackTrace == null ? string.Empty : " " + exception.StackTrace.Split('\n')[0].Trim();
+			Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message + at);
+		}
 
 		private static void Write(LogType type, object message)
 		{
@@ -59,6 +63,22 @@ namespace UnityEngine
 		{
 			Debug.Log("[OpenURL] " + url);
 		}
+	}
+
+	/// <summary>The device's preferences, kept in memory for the run; the host may fill them first.</summary>
+	public static class PlayerPrefs
+	{
+		private static readonly System.Collections.Generic.Dictionary<string, string> s_Strings = new System.Collections.Generic.Dictionary<string, string>();
+
+		public static string GetString(string key, string defaultValue)
+		{
+			string value;
+			return s_Strings.TryGetValue(key, out value) ? value : defaultValue;
+		}
+
+		public static void SetString(string key, string value) { s_Strings[key] = value; }
+
+		public static void DeleteAll() { s_Strings.Clear(); }
 	}
 
 	public static class LayerMask

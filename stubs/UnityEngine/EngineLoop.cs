@@ -31,8 +31,28 @@ namespace UnityEngine
 		internal static void Register(GameObject obj) { s_Objects.Add(obj); }
 
 		/// <summary>
-		/// The active objects, one a line, indented by depth: name, local position and scale, and
-		/// what each component shows (label text, sprite, texture, slider value).
+		/// What the UI camera does on a tap of the K-th active object of that name: it gets
+		/// OnClick, if its collider takes clicks, then a frame runs. Returns why it could not.
+		/// </summary>
+		public static string Click(string name, int nth = 1)
+		{
+			int seen = 0;
+			GameObject target = Find(o => o.name == name && ++seen == nth);
+			if (target == null) {
+				return "no active object named " + name;
+			}
+			Collider collider = target.GetComponent<Collider>();
+			if (collider != null && !collider.enabled) {
+				return name + " does not take clicks";
+			}
+			target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+			Frame();
+			return null;
+		}
+
+		/// <summary>
+		/// The active objects, one a line, indented by depth: name, local position (when not zero)
+		/// and scale (when not one), and what each component shows (label text, sprite, texture, slider value).
 		/// </summary>
 		public static string Describe()
 		{
@@ -52,7 +72,13 @@ namespace UnityEngine
 				return;
 			}
 			Transform t = obj.transform;
-			text.Append(new string(' ', depth * 2)).Append(obj.name).Append("  pos ").Append(t.localPosition).Append(" scale ").Append(t.localScale);
+			text.Append(new string(' ', depth * 2)).Append(obj.name);
+			if (t.localPosition != Vector3.zero) {
+				text.Append("  pos ").Append(t.localPosition);
+			}
+			if (t.localScale != Vector3.one) {
+				text.Append("  scale ").Append(t.localScale);
+			}
 			foreach (Component c in obj.m_Components) {
 				string shown = c.Describe();
 				if (shown != null) {
@@ -104,24 +130,31 @@ namespace UnityEngine
 			FlushDestroyed();
 		}
 
+		/// <summary>With RealTime, Run paces the frames by the clock, so that outside work (a server's answer) keeps up.</summary>
+		public static bool RealTime;
+
 		public static void Run(float seconds)
 		{
 			for (float t = 0f; t < seconds - FrameTime * 0.5f; t += FrameTime) {
 				Frame();
+				if (RealTime) {
+					System.Threading.Thread.Sleep((int)(FrameTime * 1000f));
+				}
 			}
 		}
 
-		/// <summary>Runs frames until the condition holds, for at most the given seconds of frames.</summary>
+		/// <summary>Runs frames until the condition holds, for at most the given seconds of the clock.</summary>
 		public static bool RunUntil(Func<bool> condition, float maxSeconds)
 		{
-			for (float t = 0f; t < maxSeconds; t += FrameTime) {
-				if (condition()) {
-					return true;
+			var clock = System.Diagnostics.Stopwatch.StartNew();
+			while (!condition()) {
+				if (clock.Elapsed.TotalSeconds > maxSeconds) {
+					return false;
 				}
 				Frame();
-				System.Threading.Thread.Sleep(condition() ? 0 : 1);
+				System.Threading.Thread.Sleep(2);
 			}
-			return condition();
+			return true;
 		}
 
 		/// <summary>Destroys the whole scene and sets the clock back, as loading an empty scene would.</summary>

@@ -59,6 +59,12 @@ namespace UnityEngine
 			return (T)Instantiate((Object)original);
 		}
 
+		public static T FindAnyObjectByType<T>() where T : Object
+		{
+			GameObject found = EngineLoop.Find(o => o.GetComponent(typeof(T)) != null);
+			return found == null ? null : (T)(object)found.GetComponent(typeof(T));
+		}
+
 		/// <summary>Like the engine, the object goes at the end of the current frame.</summary>
 		public static void Destroy(Object obj)
 		{

@@ -133,6 +133,9 @@ namespace UnityEngine
 			if (note.Value.TryGetProperty("active", out value)) {
 				obj.m_ActiveSelf = value.GetBoolean();
 			}
+			if (note.Value.TryGetProperty("disable", out value)) {
+				((Behaviour)obj.GetComponent(FindType(value.GetString()))).enabled = false;
+			}
 			if (note.Value.TryGetProperty("add", out value)) {
 				foreach (JsonElement typeName in value.EnumerateArray()) {
 					obj.AttachComponent(FindType(typeName.GetString()));
@@ -143,7 +146,9 @@ namespace UnityEngine
 					obj.AttachComponent(typeof(BoxCollider));
 				}
 				Component message = obj.AttachComponent(FindType("UIButtonMessage"));
-				message.GetType().GetField("target").SetValue(message, root);
+				JsonElement target;
+				GameObject receiver = note.Value.TryGetProperty("target", out target) ? objects[target.GetString()] : root;
+				message.GetType().GetField("target").SetValue(message, receiver);
 				message.GetType().GetField("functionName").SetValue(message, value.GetString());
 			}
 			if (note.Value.TryGetProperty("clips", out value)) {

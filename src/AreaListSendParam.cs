@@ -1,0 +1,4 @@
+public class AreaListSendParam
+{
+	public int wid;
+}

@@ -1,0 +1,50 @@
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// Plays the game's music, sound effects and jingles. There is no audio device here: what would
+/// play is logged, and the music playing is kept.
+/// </summary>
+public class SoundManager : Singleton<SoundManager>
+{
+	public enum BGM
+	{
+		None,
+		Area,
+	}
+
+	public enum SE
+	{
+		dialog_open,
+		result_star,
+	}
+
+	public BGM CurrentBGM = BGM.None;
+
+	/// <summary>
+	/// Starts the music; onEnd is called when music that does not loop ends.
+	/// </summary>
+	public void Play(BGM bgm, bool loop, System.Action onEnd)
+	{
+		CurrentBGM = bgm;
+		Debug.Log("[Sound] BGM " + bgm + (loop ? " (loop)" : string.Empty));
+		if (!loop && onEnd != null) {
+			onEnd();
+		}
+	}
+
+	public void Play(SE se, bool loop, float delay = 0f)
+	{
+		if (delay > 0f) {
+			StartCoroutine(PlayLater(se, loop, delay));
+			return;
+		}
+		Debug.Log("[Sound] SE " + se + (loop ? " (loop)" : string.Empty));
+	}
+
+	private IEnumerator PlayLater(SE se, bool loop, float delay)
+	{
+		yield return new WaitForSeconds(delay);
+		Play(se, loop, 0f);
+	}
+}
