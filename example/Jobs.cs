@@ -185,6 +185,75 @@ public partial class Jobs
 		EngineLoop.Run(1f);
 	}
 
+	/// <summary>The screen a job opened last; the next screen job replaces it.</summary>
+	private GameObject m_Screen;
+
+	private T OpenScreen<T>(string prefab) where T : Component
+	{
+		if (m_Screen != null) {
+			UnityEngine.Object.Destroy(m_Screen);
+		}
+		m_Screen = UnityEngine.Object.Instantiate(Resources.Load(prefab)) as GameObject;
+		m_Screen.transform.parent = Singleton<UIManager>.I.SystemGUICamera.transform;
+		m_Screen.transform.localScale = Vector3.one;
+		m_Screen.transform.localPosition = Vector3.zero;
+		return m_Screen.GetComponent<T>();
+	}
+
+	private static List<ItemModel.Param> Items(JsonElement input)
+	{
+		return JsonSerializer.Deserialize<List<ItemModel.Param>>(input.GetProperty("items").GetRawText(), NetworkManager.JsonOptions);
+	}
+
+	private static void Pushed(ItemModel.Param item)
+	{
+		Console.WriteLine("pushed: " + item.iId + " " + item.name + " x" + item.num);
+	}
+
+	// 11. The other items' grid.
+	public void Otheritems(JsonElement input)
+	{
+		var list = OpenScreen<UI_OtherItemList>("UI/Prefabs/UI_OtherItemList");
+		list.OnPushItem = Pushed;
+		list.Open(Items(input));
+	}
+
+	// 11, 12. New counts for the list open, as after coming back to it.
+	public void Refresh(JsonElement input)
+	{
+		if (m_Screen.GetComponent<UI_OtherItemList>() != null) {
+			m_Screen.GetComponent<UI_OtherItemList>().RefreshItems(Items(input));
+		} else {
+			m_Screen.GetComponent<UI_RuneList>().RefreshItems(Items(input));
+		}
+		EngineLoop.Frame();
+	}
+
+	// 12. The rune rows.
+	public void Runes(JsonElement input)
+	{
+		var list = OpenScreen<UI_RuneList>("UI/Prefabs/UI_RuneList");
+		list.OnPushItem = Pushed;
+		list.Open(Items(input));
+	}
+
+	// 13. One item row.
+	public void Itemrow(JsonElement input)
+	{
+		var row = OpenScreen<UI_ItemListItem>("UI/Prefabs/UI_ItemListItem");
+		row.m_OnClick = (r) => Console.WriteLine("clicked: " + r.m_Item.iId + " " + r.m_Item.name);
+		row.Setup(JsonSerializer.Deserialize<ItemModel.Param>(input.GetProperty("item").GetRawText(), NetworkManager.JsonOptions));
+	}
+
+	// 14. The gallery's rooms.
+	public void Gallery(JsonElement input)
+	{
+		Singleton<GlobalDataManager>.I.m_Player.town.roomMaxNo = input.GetProperty("roomMaxNo").GetInt32();
+		var gallery = OpenScreen<UI_GalleryRoomList>("UI/Prefabs/UI_GalleryRoomList");
+		gallery.Open((roomNo) => Console.WriteLine("room chosen: " + roomNo), input.GetProperty("currentRoomNo").GetInt32());
+		EngineLoop.Frame();
+	}
+
 	private static string ShieldState(Player p)
 	{
 		return "shield " + p.m_shieldType + " level " + p.m_shieldLevel + ", break " + p.IsShieldBreak + ", break time " + p.ShieldBreakTime;

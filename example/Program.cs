@@ -4,7 +4,7 @@
 //                    from input.json in the data folder
 //   click NAME [@K]  click the K-th (default first) active object of that name
 //   wait SECONDS     run that many seconds of frames
-//   show             print the active objects
+//   show [NAME]      print the active objects, or those under the first of that name
 //   server stop|start stop the server stand-in, or start it again on the same address
 //   quit
 using System;
@@ -56,7 +56,12 @@ public static class Program
 					EngineLoop.Run(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture));
 					break;
 				case "show":
-					Console.Write(EngineLoop.Describe());
+					GameObject under = rest.Length == 0 ? null : EngineLoop.Find(o => o.name == rest);
+					if (rest.Length > 0 && under == null) {
+						Console.WriteLine("no active object named " + rest);
+						break;
+					}
+					Console.Write(EngineLoop.Describe(under));
 					break;
 				case "server":
 					if (rest == "stop") {

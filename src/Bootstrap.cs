@@ -21,6 +21,7 @@ public class Bootstrap : MonoBehaviour
 		managers.AddComponent<GlobalDataManager>();
 		managers.AddComponent<UIManager>();
 		managers.AddComponent<OutGameManager>();
+		managers.AddComponent<NotificationManager>();
 	}
 
 	void Start()

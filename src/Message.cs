@@ -6,6 +6,7 @@ namespace Message
 	public enum Common_msg
 	{
 		NETWORK_ERROR,
+		CMN_NUM_X,
 		QUEST_UNKNOWN_AREA,
 		QUEST_UPDATE_REQUIRED_AREA,
 		SYS_CONFIRM_BACK_TO_TITLE,

@@ -49,6 +49,18 @@ public class ResourceManager : Singleton<ResourceManager>
 		}, true));
 	}
 
+	/// <summary>
+	/// Loads one path for the owner; the callback comes only when it loaded.
+	/// </summary>
+	public void LoadAsyncRequest(string path, UnityEngine.Object owner, Action<AssetModel> onComplete)
+	{
+		LoadAsyncRequest(new List<string> { path }, owner, (assets) => {
+			if (assets.Error == Error.None) {
+				onComplete(assets.results[path]);
+			}
+		});
+	}
+
 	private void Hold(string path, UnityEngine.Object owner, bool releaseWithOwner)
 	{
 		if (releaseWithOwner) {

@@ -8,14 +8,23 @@ using Xunit;
 
 /// <summary>
 /// Each test starts from an empty scene with the game's managers, made by the bootstrap as the
-/// first scene would, and sees what was logged. Without a server the world map is not opened.
+/// first scene would, and sees what was logged.
 /// </summary>
 public abstract class EngineTest : IDisposable
 {
 	protected readonly List<string> Logs = new List<string>();
 
-	protected EngineTest(string serverUrl = null, string saveData = null)
+	/// <summary>The server stand-in on the example's sample data.</summary>
+	protected static readonly StubServer Server = new StubServer(SampleData("server"));
+
+	/// <summary>With start, the bootstrap opens the world map against the server.</summary>
+	protected EngineTest(bool server = false, bool start = false, string saveData = null)
 	{
+		string serverUrl = null;
+		if (server) {
+			Server.Start();
+			serverUrl = Server.Url;
+		}
 		EngineLoop.Reset();
 		PlayerPrefs.DeleteAll();
 		if (saveData != null) {
@@ -26,7 +35,7 @@ public abstract class EngineTest : IDisposable
 		boot.SetActive(false);
 		Bootstrap bootstrap = boot.AddComponent<Bootstrap>();
 		bootstrap.m_ServerUrl = serverUrl;
-		bootstrap.enabled = serverUrl != null;
+		bootstrap.enabled = start;
 		boot.SetActive(true);
 		EngineLoop.Frame();
 	}

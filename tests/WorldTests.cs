@@ -7,15 +7,7 @@ using Xunit;
 /// </summary>
 public abstract class WorldTestBase : EngineTest
 {
-	protected static readonly StubServer Server = new StubServer(SampleData("server"));
-
-	protected WorldTestBase(string saveData) : base(StartServer(), saveData) { }
-
-	private static string StartServer()
-	{
-		Server.Start();
-		return Server.Url;
-	}
+	protected WorldTestBase(string saveData) : base(true, true, saveData) { }
 
 	protected static UI_World World { get { return Object.FindAnyObjectByType<UI_World>(); } }
 

@@ -84,3 +84,25 @@ public class UIButtonMessage : MonoBehaviour
 		}
 	}
 }
+
+/// <summary>Lays its active children out in cells, left to right, maxPerLine a line (0: one line).</summary>
+public class UIGrid : MonoBehaviour
+{
+	public int maxPerLine;
+	public float cellWidth = 200f;
+	public float cellHeight = 200f;
+
+	public void Reposition()
+	{
+		int i = 0;
+		foreach (Transform child in transform) {
+			if (!child.gameObject.activeSelf) {
+				continue;
+			}
+			int x = maxPerLine > 0 ? i % maxPerLine : i;
+			int y = maxPerLine > 0 ? i / maxPerLine : 0;
+			child.localPosition = new Vector3(cellWidth * x, 0f - cellHeight * y, child.localPosition.z);
+			i++;
+		}
+	}
+}

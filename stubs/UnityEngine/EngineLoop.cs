@@ -54,10 +54,10 @@ namespace UnityEngine
 		/// The active objects, one a line, indented by depth: name, local position (when not zero)
 		/// and scale (when not one), and what each component shows (label text, sprite, texture, slider value).
 		/// </summary>
-		public static string Describe()
+		public static string Describe(GameObject under = null)
 		{
 			var text = new System.Text.StringBuilder();
-			foreach (GameObject root in Roots) {
+			foreach (GameObject root in under == null ? Roots : new[] { under }) {
 				Describe(root, 0, text);
 			}
 			foreach (string control in GUI.Controls) {

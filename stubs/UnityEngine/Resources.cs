@@ -2,8 +2,9 @@
 // Resources.Load gives a text asset from the Resources folder beside the program, or a blank
 // placeholder prefab: a GameObject with the component that the path names, its serialized
 // fields filled with blank child objects as the engine's deserializer would leave them. The
-// game's prefab notes (Resources/Prefabs.json) name the objects, add their components, wire
-// their buttons and give clips, where the game's code depends on them.
+// game's prefab notes (Resources/Prefabs.json) name the objects, add their components, point
+// fields at other prefabs, wire their buttons and give clips, where the game's code depends on
+// them.
 // GUI records the controls drawn in OnGUI; the host presses a button by its caption or types
 // into the text field.
 using System;
@@ -65,23 +66,25 @@ namespace UnityEngine
 			}
 			var root = new GameObject(typeName, false);
 			var objects = new Dictionary<string, GameObject> { { string.Empty, root } };
+			var fields = new Dictionary<string, Action<object>>();
 			if (type != null && typeof(Component).IsAssignableFrom(type)) {
-				Fill(root.AttachComponent(type), root, string.Empty, objects, 0);
+				Fill(root.AttachComponent(type), root, string.Empty, objects, fields, 0);
 			}
 			if (hasNotes) {
 				foreach (JsonProperty note in notes.EnumerateObject()) {
-					ApplyNote(note, root, objects);
+					ApplyNote(note, root, objects, fields);
 				}
 			}
 			return root;
 		}
 
-		private static void Fill(Component component, GameObject owner, string prefix, Dictionary<string, GameObject> objects, int depth)
+		private static void Fill(Component component, GameObject owner, string prefix, Dictionary<string, GameObject> objects, Dictionary<string, Action<object>> fields, int depth)
 		{
 			foreach (FieldInfo field in Serialization.Fields(component.GetType(), true)) {
 				Type fieldType = field.FieldType;
 				object value = field.GetValue(component);
 				string key = prefix + field.Name;
+				fields[key] = v => field.SetValue(component, v);
 				if (value == null && (fieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(fieldType))) {
 					var child = new GameObject(field.Name);
 					child.transform.SetParent(owner.transform, false);
@@ -97,7 +100,7 @@ namespace UnityEngine
 					Component part = child.AttachComponent(fieldType == typeof(Collider) ? typeof(BoxCollider) : fieldType);
 					field.SetValue(component, part);
 					if (part is MonoBehaviour && depth < 3) {
-						Fill(part, child, key + "/", objects, depth + 1);
+						Fill(part, child, key + "/", objects, fields, depth + 1);
 					}
 				} else if (value == null && !fieldType.IsArray && fieldType.IsClass && !typeof(Object).IsAssignableFrom(fieldType) && fieldType != typeof(string) && !typeof(IList).IsAssignableFrom(fieldType)) {
 					field.SetValue(component, Activator.CreateInstance(fieldType, true));
@@ -112,7 +115,7 @@ namespace UnityEngine
 			}
 		}
 
-		private static void ApplyNote(JsonProperty note, GameObject root, Dictionary<string, GameObject> objects)
+		private static void ApplyNote(JsonProperty note, GameObject root, Dictionary<string, GameObject> objects, Dictionary<string, Action<object>> fields)
 		{
 			GameObject obj;
 			if (note.Name.StartsWith("+")) {
@@ -124,6 +127,11 @@ namespace UnityEngine
 				return;
 			}
 			JsonElement value;
+			if (note.Value.TryGetProperty("prefab", out value)) {
+				fields[note.Name](Load(value.GetString()));
+				EngineLoop.DestroyNow(obj);
+				return;
+			}
 			if (note.Value.TryGetProperty("parent", out value)) {
 				obj.transform.SetParent(objects[value.GetString()].transform, false);
 			}
@@ -138,7 +146,10 @@ namespace UnityEngine
 			}
 			if (note.Value.TryGetProperty("add", out value)) {
 				foreach (JsonElement typeName in value.EnumerateArray()) {
-					obj.AttachComponent(FindType(typeName.GetString()));
+					Component part = obj.AttachComponent(FindType(typeName.GetString()));
+					if (part is MonoBehaviour) {
+						Fill(part, obj, note.Name + "/", objects, fields, 1);
+					}
 				}
 			}
 			if (note.Value.TryGetProperty("send", out value)) {
