@@ -254,6 +254,64 @@ public partial class Jobs
 		EngineLoop.Frame();
 	}
 
+	private static T Read<T>(JsonElement input, string name)
+	{
+		return JsonSerializer.Deserialize<T>(input.GetProperty(name).GetRawText(), NetworkManager.JsonOptions);
+	}
+
+	// 15. A unit's row of the quest result: stats, model, the exp count-up with level-ups.
+	public void Resultchara(JsonElement input)
+	{
+		var row = OpenScreen<UI_ResultCharaListItem>("UI/Prefabs/UI_ResultCharaListItem");
+		row.Open(Read<UnitModel.Param>(input, "unit"), Read<QuestCompleteModel.UserCard>(input, "userCard"), () => Console.WriteLine("row complete"));
+	}
+
+	// 15. A tap on the result screen skips the count-up.
+	public void Skip(JsonElement input)
+	{
+		m_Screen.GetComponent<UI_ResultCharaListItem>().Skip();
+		EngineLoop.Frame();
+	}
+
+	// 16. The SP boxes: every kind of reward, boxes dropped and opened, pages of ten.
+	public void Spbox(JsonElement input)
+	{
+		var spbox = OpenScreen<UI_ResultGetSpBox>("UI/Prefabs/UI_ResultGetSpBox");
+		UnityEngine.Object boxAsset = Resources.Load(UI_ResultGetSpBox.GetSpBoxPath(input.GetProperty("spDropId").GetInt32()));
+		bool added = false;
+		spbox.StartCoroutine(Then(spbox.AddListItemData(boxAsset, Read<QuestCompleteModel.RewardInfo>(input, "rewards")), () => added = true));
+		EngineLoop.RunUntil(() => added, 10f);
+		JsonElement other;
+		if (input.TryGetProperty("other", out other)) {
+			var reward = Read<QuestCompleteModel.OtherRewardInfo>(input, "other");
+			AssetModel image = null;
+			Singleton<ResourceManager>.I.LoadAsyncRequest(reward.imagePath, spbox, (a) => image = a);
+			EngineLoop.RunUntil(() => image != null, 10f);
+			spbox.AddListTextureData(boxAsset, image.asset as Texture2D, reward);
+		}
+		spbox.Open(() => Console.WriteLine("SP boxes closed"));
+	}
+
+	// 16. A picture reward with a link.
+	public void Spboxlink(JsonElement input)
+	{
+		Spbox(input);
+	}
+
+	private static System.Collections.IEnumerator Then(System.Collections.IEnumerator routine, Action then)
+	{
+		yield return routine;
+		then();
+	}
+
+	// 17. The stamp received.
+	public void Stamp(JsonElement input)
+	{
+		var stamp = OpenScreen<UI_ResultGetStamp>("UI/Prefabs/UI_ResultGetStamp");
+		stamp.Setup(Read<StampModel.StampReceiveParam>(input, "stamp"));
+		stamp.Open(() => Console.WriteLine("stamp closed"));
+	}
+
 	private static string ShieldState(Player p)
 	{
 		return "shield " + p.m_shieldType + " level " + p.m_shieldLevel + ", break " + p.IsShieldBreak + ", break time " + p.ShieldBreakTime;

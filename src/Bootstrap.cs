@@ -22,6 +22,7 @@ public class Bootstrap : MonoBehaviour
 		managers.AddComponent<UIManager>();
 		managers.AddComponent<OutGameManager>();
 		managers.AddComponent<NotificationManager>();
+		managers.AddComponent<CharacterManager>();
 	}
 
 	void Start()

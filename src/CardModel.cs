@@ -9,5 +9,11 @@ public class CardModel
 		{
 			Helena,
 		}
+
+		public int cardId;
+		/// <summary>
+		/// Which set of motions the character moves with.
+		/// </summary>
+		public int motionType;
 	}
 }

@@ -3,6 +3,7 @@ using UnityEngine;
 
 public class Character : MonoBehaviour
 {
+	[System.NonSerialized]
 	public Transform myTransform;
 
 	public Vector3 MoveDirection;

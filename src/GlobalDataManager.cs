@@ -16,6 +16,7 @@ public class GlobalDataManager : Singleton<GlobalDataManager>
 	}
 
 	public PlayerModel m_Player = new PlayerModel();
+	public System.Collections.Generic.Dictionary<int, BuildingModel.Param> buildingMaster = new System.Collections.Generic.Dictionary<int, BuildingModel.Param>();
 	public WorldModel.Param m_CurrentWorld;
 	public AreaModel.Param m_CurrentArea;
 	public CommonSaveData m_CommonSaveData;

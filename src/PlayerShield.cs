@@ -25,6 +25,7 @@ public partial class Player
 	/// <summary>
 	/// The effect shown while the shield is broken.
 	/// </summary>
+	[System.NonSerialized]
 	public EffectController m_DisableGurdEffect;
 
 	public void ChangeShieldLevel(int level)

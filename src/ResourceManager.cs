@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -59,6 +60,24 @@ public class ResourceManager : Singleton<ResourceManager>
 				onComplete(assets.results[path]);
 			}
 		});
+	}
+
+	/// <summary>
+	/// Loads one path for the owner and ends when it is loaded, calling back with it; a failed
+	/// load ends at once, calling back (with no asset) only with notifyError.
+	/// </summary>
+	public IEnumerator LoadAsync(string path, UnityEngine.Object owner, Action<AssetModel> onComplete, bool useCache = true, bool showLoading = false, bool releaseWithOwner = true, bool notifyError = false)
+	{
+		AssetsModel assets = null;
+		LoadAsyncRequest(new List<string> { path }, owner, (ret) => assets = ret, useCache, showLoading, releaseWithOwner);
+		while (assets == null) {
+			yield return null;
+		}
+		if (assets.Error == Error.None) {
+			onComplete(assets.results[path]);
+		} else if (notifyError) {
+			onComplete(new AssetModel { path = path });
+		}
 	}
 
 	private void Hold(string path, UnityEngine.Object owner, bool releaseWithOwner)

@@ -15,8 +15,15 @@ public class SoundManager : Singleton<SoundManager>
 
 	public enum SE
 	{
+		count,
 		dialog_open,
+		dungeon_result_treasure,
 		result_star,
+	}
+
+	public enum JINGLE
+	{
+		Levelup,
 	}
 
 	public BGM CurrentBGM = BGM.None;
@@ -40,6 +47,11 @@ public class SoundManager : Singleton<SoundManager>
 			return;
 		}
 		Debug.Log("[Sound] SE " + se + (loop ? " (loop)" : string.Empty));
+	}
+
+	public void Play(JINGLE jingle, bool loop)
+	{
+		Debug.Log("[Sound] JINGLE " + jingle + (loop ? " (loop)" : string.Empty));
 	}
 
 	private IEnumerator PlayLater(SE se, bool loop, float delay)

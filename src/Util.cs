@@ -19,6 +19,26 @@ public static class Util
     }
 
     /// <summary>
+    /// Puts the object and everything under it on the layer.
+    /// </summary>
+    public static void SetLayerInChildren(Transform transform, int layer)
+    {
+        transform.gameObject.layer = layer;
+        foreach (Transform child in transform)
+        {
+            SetLayerInChildren(child, layer);
+        }
+    }
+
+    public static void SafeInvoke(System.Action action)
+    {
+        if (action != null)
+        {
+            action();
+        }
+    }
+
+    /// <summary>
     /// Frees what the last screen left: unused assets, then the managed heap.
     /// </summary>
     public static void GCCollect()

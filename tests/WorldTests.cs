@@ -63,10 +63,10 @@ public class WorldTests : WorldTestBase
 		Assert.True(GlobalDataManager.I.m_CommonSaveData.read.IsAreaSpawn(9));
 		Assert.Equal(9, GlobalDataManager.I.m_CurrentArea.areaId);
 		Assert.Equal("A new area has appeared!", Find<UILabel>("m_LabelBody").text);
-		Click("Button Next");
+		Click("Button Talk");
 		Assert.Equal("From here on, HARD mode quests are open too.", Find<UILabel>("m_LabelBody").text);
 		Assert.Null(Find<UIButton>("Button (btn_back)"));
-		Click("Button Next");
+		Click("Button Talk");
 		Assert.Null(Find<UILabel>("m_LabelBody"));
 		Assert.NotNull(Find<UIButton>("Button (btn_back)"));
 		Assert.Null(Find<Collider>("FrontalCollider"));
@@ -99,8 +99,8 @@ public class WorldTests : WorldTestBase
 	{
 		OpenAndSettle();
 		EngineLoop.Run(4.5f);
-		Click("Button Next");
-		Click("Button Next");
+		Click("Button Talk");
+		Click("Button Talk");
 
 		Click("Area Unknown");
 		Assert.Equal("This area cannot be entered yet.", Find<UILabel>("Message").text);

@@ -2,9 +2,9 @@
 // Resources.Load gives a text asset from the Resources folder beside the program, or a blank
 // placeholder prefab: a GameObject with the component that the path names, its serialized
 // fields filled with blank child objects as the engine's deserializer would leave them. The
-// game's prefab notes (Resources/Prefabs.json) name the objects, add their components, point
-// fields at other prefabs, wire their buttons and give clips, where the game's code depends on
-// them.
+// game's prefab notes (Resources/Prefabs.json, by path, or by a path's start ending in "*")
+// name the objects, choose the component of an abstract field, add components, point fields at
+// other prefabs, wire the buttons and give clips, where the game's code depends on them.
 // GUI records the controls drawn in OnGUI; the host presses a button by its caption or types
 // into the text field.
 using System;
@@ -61,6 +61,12 @@ namespace UnityEngine
 			Type type = FindType(typeName);
 			JsonElement notes;
 			bool hasNotes = Notes().TryGetProperty(path, out notes);
+			foreach (JsonProperty entry in Notes().EnumerateObject()) {
+				if (!hasNotes && entry.Name.EndsWith("*") && path.StartsWith(entry.Name.TrimEnd('*'))) {
+					hasNotes = true;
+					notes = entry.Value;
+				}
+			}
 			if ((type == null || !typeof(Component).IsAssignableFrom(type)) && !hasNotes) {
 				return null;
 			}
@@ -68,7 +74,7 @@ namespace UnityEngine
 			var objects = new Dictionary<string, GameObject> { { string.Empty, root } };
 			var fields = new Dictionary<string, Action<object>>();
 			if (type != null && typeof(Component).IsAssignableFrom(type)) {
-				Fill(root.AttachComponent(type), root, string.Empty, objects, fields, 0);
+				Fill(root.AttachComponent(type), root, string.Empty, objects, fields, hasNotes ? notes : default(JsonElement), 0);
 			}
 			if (hasNotes) {
 				foreach (JsonProperty note in notes.EnumerateObject()) {
@@ -78,7 +84,7 @@ namespace UnityEngine
 			return root;
 		}
 
-		private static void Fill(Component component, GameObject owner, string prefix, Dictionary<string, GameObject> objects, Dictionary<string, Action<object>> fields, int depth)
+		private static void Fill(Component component, GameObject owner, string prefix, Dictionary<string, GameObject> objects, Dictionary<string, Action<object>> fields, JsonElement notes, int depth)
 		{
 			foreach (FieldInfo field in Serialization.Fields(component.GetType(), true)) {
 				Type fieldType = field.FieldType;
@@ -97,10 +103,14 @@ namespace UnityEngine
 						field.SetValue(component, child.transform);
 						continue;
 					}
+					JsonElement note, typeName;
+					if (notes.ValueKind == JsonValueKind.Object && notes.TryGetProperty(key, out note) && note.TryGetProperty("type", out typeName)) {
+						fieldType = FindType(typeName.GetString());
+					}
 					Component part = child.AttachComponent(fieldType == typeof(Collider) ? typeof(BoxCollider) : fieldType);
 					field.SetValue(component, part);
 					if (part is MonoBehaviour && depth < 3) {
-						Fill(part, child, key + "/", objects, fields, depth + 1);
+						Fill(part, child, key + "/", objects, fields, notes, depth + 1);
 					}
 				} else if (value == null && !fieldType.IsArray && fieldType.IsClass && !typeof(Object).IsAssignableFrom(fieldType) && fieldType != typeof(string) && !typeof(IList).IsAssignableFrom(fieldType)) {
 					field.SetValue(component, Activator.CreateInstance(fieldType, true));
@@ -148,7 +158,7 @@ namespace UnityEngine
 				foreach (JsonElement typeName in value.EnumerateArray()) {
 					Component part = obj.AttachComponent(FindType(typeName.GetString()));
 					if (part is MonoBehaviour) {
-						Fill(part, obj, note.Name + "/", objects, fields, 1);
+						Fill(part, obj, note.Name + "/", objects, fields, default(JsonElement), 1);
 					}
 				}
 			}

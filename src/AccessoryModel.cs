@@ -1,0 +1,7 @@
+public class AccessoryModel
+{
+	public class Param
+	{
+		public int accessoryId;
+	}
+}

@@ -1,0 +1,7 @@
+public class EmblemModel
+{
+	public class Info
+	{
+		public int emblemId;
+	}
+}
