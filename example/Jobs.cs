@@ -312,6 +312,23 @@ public partial class Jobs
 		stamp.Open(() => Console.WriteLine("stamp closed"));
 	}
 
+	// 18. The building warning.
+	public void Warning(JsonElement input)
+	{
+		var menu = OpenScreen<BuildingWarningMenu>("UI/Prefabs/BuildingWarningMenu");
+		menu.Open(input.GetProperty("message").GetString(), (ok) => Console.WriteLine("answer: " + ok));
+	}
+
+	// 19. The Socket.IO debug panel, drawn with GUI: press its buttons and type its URL.
+	public void Socketio(JsonElement input)
+	{
+		var panel = new GameObject("SocketIOTest");
+		panel.SetActive(false);
+		panel.AddComponent<SocketIOTest>().m_URL = Environment.GetEnvironmentVariable("SOCKETIO_URL") ?? input.GetProperty("url").GetString();
+		panel.SetActive(true);
+		EngineLoop.Frame();
+	}
+
 	private static string ShieldState(Player p)
 	{
 		return "shield " + p.m_shieldType + " level " + p.m_shieldLevel + ", break " + p.IsShieldBreak + ", break time " + p.ShieldBreakTime;

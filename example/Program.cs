@@ -5,6 +5,8 @@
 //   click NAME [@K]  click the K-th (default first) active object of that name
 //   wait SECONDS     run that many seconds of frames
 //   show [NAME]      print the active objects, or those under the first of that name
+//   press CAPTION    press the GUI button with that caption
+//   type TEXT        type into the GUI text field
 //   server stop|start stop the server stand-in, or start it again on the same address
 //   quit
 using System;
@@ -62,6 +64,14 @@ public static class Program
 						break;
 					}
 					Console.Write(EngineLoop.Describe(under));
+					break;
+				case "press":
+					GUI.Press(rest);
+					EngineLoop.Frame();
+					break;
+				case "type":
+					GUI.Type(rest);
+					EngineLoop.Frame();
 					break;
 				case "server":
 					if (rest == "stop") {

@@ -48,8 +48,10 @@ public class UIPanel : MonoBehaviour
 {
 	public Vector2 clipOffset;
 
-	/// <summary>Redraws the panel's widgets; there is nothing to draw here.</summary>
-	public void Refresh() { }
+	/// <summary>How many times the panel was redrawn; nothing is drawn here.</summary>
+	public int refreshCount;
+
+	public void Refresh() { refreshCount++; }
 
 	internal override string Describe() { return "panel clip " + clipOffset; }
 }

@@ -91,8 +91,24 @@ namespace UnityEngine
 			}
 		}
 
+		private static readonly System.Collections.Concurrent.ConcurrentQueue<Action> s_Posted = new System.Collections.Concurrent.ConcurrentQueue<Action>();
+
+		/// <summary>Runs the action at the start of the next frame, from any thread.</summary>
+		public static void Post(Action action)
+		{
+			s_Posted.Enqueue(action);
+		}
+
 		public static void Frame()
 		{
+			Action posted;
+			while (s_Posted.TryDequeue(out posted)) {
+				try {
+					posted();
+				} catch (Exception e) {
+					Debug.LogException(e);
+				}
+			}
 			Time.deltaTime = FrameTime;
 			Time.time += FrameTime;
 			Time.frameCount++;
