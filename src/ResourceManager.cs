@@ -38,11 +38,10 @@ public class ResourceManager : Singleton<ResourceManager>
 			}
 			var assets = new AssetsModel { Error = loaded.Error };
 			if (loaded.Error == Error.None) {
-				foreach (AssetModel asset in loaded.results.Values) {
-					m_Cache[asset.path] = asset;
-				}
 				foreach (string path in paths) {
-					assets.results[path] = m_Cache[path];
+					AssetModel asset;
+					assets.results[path] = loaded.results.TryGetValue(path, out asset) ? asset : m_Cache[path];
+					m_Cache[path] = assets.results[path];
 					Hold(path, owner, releaseWithOwner);
 				}
 			}
