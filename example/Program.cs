@@ -58,7 +58,7 @@ public static class Program
 					EngineLoop.Run(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture));
 					break;
 				case "show":
-					GameObject under = rest.Length == 0 ? null : EngineLoop.Find(o => o.name == rest);
+					GameObject under = rest.Length == 0 ? null : EngineLoop.Find(rest);
 					if (rest.Length > 0 && under == null) {
 						Console.WriteLine("no active object named " + rest);
 						break;

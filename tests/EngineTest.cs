@@ -52,8 +52,7 @@ public abstract class EngineTest : IDisposable
 
 	protected static T Find<T>(string name, int nth = 1) where T : Component
 	{
-		int seen = 0;
-		GameObject obj = EngineLoop.Find(o => o.name == name && ++seen == nth);
+		GameObject obj = EngineLoop.Find(name, nth);
 		return obj == null ? null : obj.GetComponent<T>();
 	}
 

@@ -28,6 +28,13 @@ namespace UnityEngine
 			return s_Objects.FirstOrDefault(o => o.activeInHierarchy && match(o));
 		}
 
+		/// <summary>The K-th active object of that name, in the order they were made.</summary>
+		public static GameObject Find(string name, int nth = 1)
+		{
+			int seen = 0;
+			return Find(o => o.name == name && ++seen == nth);
+		}
+
 		internal static void Register(GameObject obj) { s_Objects.Add(obj); }
 
 		/// <summary>
@@ -36,8 +43,7 @@ namespace UnityEngine
 		/// </summary>
 		public static string Click(string name, int nth = 1)
 		{
-			int seen = 0;
-			GameObject target = Find(o => o.name == name && ++seen == nth);
+			GameObject target = Find(name, nth);
 			if (target == null) {
 				return "no active object named " + name;
 			}
