@@ -78,9 +78,11 @@ public partial class Jobs
 		Vector3 d = ToVector3(input.GetProperty("direction"));
 		opr.ExecuteOperations(new MoveOperation(d.x, d.y, d.z, input.GetProperty("speed").GetSingle()));
 		Console.WriteLine("from " + obj.transform.position + " to " + player.TargetPosition + ", facing " + player.TargetRotate.eulerAngles);
-		for (int frame = 1; player.IsMoving && frame < 1000; frame++) {
+		// Until the player stands at its target, facing it.
+		System.Func<bool> busy = () => player.IsMoving || Quaternion.Angle(obj.transform.rotation, player.TargetRotate) > 0f;
+		for (int frame = 1; busy() && frame < 1000; frame++) {
 			EngineLoop.Frame();
-			if (frame % 5 == 0 || !player.IsMoving) {
+			if (frame % 5 == 0 || !busy()) {
 				Console.WriteLine("frame " + frame + ": " + obj.transform.position + " rotation " + obj.transform.rotation.eulerAngles);
 			}
 		}

@@ -12,7 +12,7 @@ public class Character : MonoBehaviour
 	public Quaternion TargetRotate = Quaternion.identity;
 
 	/// <summary>
-	/// Degrees a second the character turns towards TargetRotate while moving.
+	/// Degrees a second the character turns towards TargetRotate, moving or not.
 	/// </summary>
 	public float RotateSpeed = 720f;
 
@@ -40,11 +40,11 @@ public class Character : MonoBehaviour
 
 	protected virtual void Update()
 	{
+		myTransform.rotation = Quaternion.RotateTowards(myTransform.rotation, TargetRotate, RotateSpeed * Time.deltaTime);
 		if (!m_IsMoving) {
 			return;
 		}
 		myTransform.position = Vector3.MoveTowards(myTransform.position, TargetPosition, MoveSpeed * Time.deltaTime);
-		myTransform.rotation = Quaternion.RotateTowards(myTransform.rotation, TargetRotate, RotateSpeed * Time.deltaTime);
 		if (myTransform.position == TargetPosition) {
 			m_IsMoving = false;
 		}

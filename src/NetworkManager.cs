@@ -47,9 +47,10 @@ public class NetworkManager : Singleton<NetworkManager>
 			Debug.Log(loadingMessage);
 		}
 		Task<string> task = Post(url, body);
-		while (!task.IsCompleted) {
+		// Waits a frame at least, as the engine's loaders do, so the answer never comes inside the caller's call.
+		do {
 			yield return null;
-		}
+		} while (!task.IsCompleted);
 		TRecv ret;
 		if (task.IsFaulted) {
 			ret = new TRecv { Error = ToError(task.Exception.InnerException) };
@@ -89,9 +90,9 @@ public class NetworkManager : Singleton<NetworkManager>
 				continue;
 			}
 			Task<byte[]> task = s_Client.GetByteArrayAsync(BaseUrl + ASSET_URL + path);
-			while (!task.IsCompleted) {
+			do {
 				yield return null;
-			}
+			} while (!task.IsCompleted);
 			if (task.IsFaulted) {
 				assets.Error = ToError(task.Exception.InnerException);
 				Debug.LogWarning("Asset " + path + " failed: " + assets.Error);

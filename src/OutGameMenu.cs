@@ -8,7 +8,6 @@ public class OutGameMenu : MonoBehaviour
 	[SerializeField] private GameObject m_TopMenu;
 	[SerializeField] private GameObject m_BottomMenu;
 
-	public void OpenTopMenu() { m_TopMenu.SetActive(true); }
 	public void CloseTopMenu() { m_TopMenu.SetActive(false); }
 	public void OpenBottomMenu() { m_BottomMenu.SetActive(true); }
 	public void CloseBottomMenu() { m_BottomMenu.SetActive(false); }

@@ -1,4 +1,3 @@
-using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -29,34 +28,21 @@ public class SoundManager : Singleton<SoundManager>
 	public BGM CurrentBGM = BGM.None;
 
 	/// <summary>
-	/// Starts the music; onEnd is called when music that does not loop ends.
+	/// Starts the music.
 	/// </summary>
 	public void Play(BGM bgm, bool loop, System.Action onEnd)
 	{
 		CurrentBGM = bgm;
 		Debug.Log("[Sound] BGM " + bgm + (loop ? " (loop)" : string.Empty));
-		if (!loop && onEnd != null) {
-			onEnd();
-		}
 	}
 
 	public void Play(SE se, bool loop, float delay = 0f)
 	{
-		if (delay > 0f) {
-			StartCoroutine(PlayLater(se, loop, delay));
-			return;
-		}
 		Debug.Log("[Sound] SE " + se + (loop ? " (loop)" : string.Empty));
 	}
 
 	public void Play(JINGLE jingle, bool loop)
 	{
 		Debug.Log("[Sound] JINGLE " + jingle + (loop ? " (loop)" : string.Empty));
-	}
-
-	private IEnumerator PlayLater(SE se, bool loop, float delay)
-	{
-		yield return new WaitForSeconds(delay);
-		Play(se, loop, 0f);
 	}
 }

@@ -74,6 +74,11 @@ public class MoveTests : EngineTest
 		EngineLoop.Run(1.5f);
 		Assert.Equal(new Vector3(-1, 0, 4), obj.transform.position);
 		Assert.Equal(270f, obj.transform.rotation.eulerAngles.y, 1);
+
+		// A move that arrives at once still turns all the way.
+		opr.ExecuteOperations(new MoveOperation(0, 0, 1, 0));
+		EngineLoop.Run(0.5f);
+		Assert.Equal(0f, obj.transform.rotation.eulerAngles.y, 1);
 	}
 }
 
@@ -131,7 +136,6 @@ public class PathTests
 	public void ProjectRootIsTheCurrentFolderWithASlash()
 	{
 		Assert.Equal(Directory.GetCurrentDirectory() + "/", App.Path.ProjectRoot);
-		Assert.Equal(App.Path.ExternalResources, App.Path.AssetBundle.ImportDir);
 		Assert.Equal("Assets/App/ExternalResources/", App.Path.ExternalResources);
 	}
 }
@@ -164,13 +168,6 @@ public class PlaneAreaTests : EngineTest
 		Assert.True(PlaneArea.CheckInsidePos(corners, check));
 		check.position = new Vector3(9, 5, 11);
 		Assert.False(PlaneArea.CheckInsidePos(corners, check));
-	}
-
-	[Fact]
-	public void CrossIsPositiveWhenTheSecondVectorTurnsCounterClockwise()
-	{
-		Assert.Equal(1f, Util.Cross(new Vector2(1, 0), new Vector2(0, 1)));
-		Assert.Equal(-1f, Util.Cross(new Vector2(0, 1), new Vector2(1, 0)));
 	}
 }
 

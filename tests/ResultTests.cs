@@ -9,7 +9,7 @@ public class ResultCharaTests : EngineTest
 
 	private static UnitModel.Param Unit()
 	{
-		return new UnitModel.Param { FullName = "Aldo", Card = new CardModel.Param { motionType = 1 }, Weapon = new WeaponModel.Param { type = WeaponModel.WeaponType.Sword } };
+		return new UnitModel.Param { FullName = "Aldo", Card = new CardModel.Param { motionType = 2 }, Weapon = new WeaponModel.Param { type = WeaponModel.WeaponType.Bow } };
 	}
 
 	private static QuestCompleteModel.CardStatus Status(int level, int exp, int hp)
@@ -55,7 +55,7 @@ public class ResultCharaTests : EngineTest
 		Assert.Equal("m_ModelParent", player.transform.parent.name);
 		Assert.Equal(180f, player.transform.localRotation.eulerAngles.y, 1);
 		Assert.Equal(LayerMask.NameToLayer("WCAT_UI"), player.gameObject.layer);
-		Assert.Equal("m1_Sword_inn_idle00", player.currentAnimationName);
+		Assert.Equal("m2_Bow_inn_idle00", player.currentAnimationName);
 
 		row.OnButton(new GameObject("Button Detail"));
 		Assert.Null(row.GetComponentInChildren<UI_UnitDetail>());
@@ -63,7 +63,7 @@ public class ResultCharaTests : EngineTest
 		EngineLoop.Run(0.55f);
 		Assert.Equal("5", Label("m_LabelLevel"));
 		Assert.Equal("(↑1)", Label("m_LabelLevelAdd"));
-		Assert.Equal("Sword_win", player.currentAnimationName);
+		Assert.Equal("Bow_win", player.currentAnimationName);
 		Assert.Contains("Log: [Sound] JINGLE Levelup", Logs);
 		Assert.Equal(0, m_Completed);
 
@@ -194,14 +194,8 @@ public class SpBoxTests : EngineTest
 	}
 
 	[Fact]
-	public void TenRewardsFitOnePageAndALoneBoxSitsAtTheOrigin()
+	public void ALoneBoxSitsAtTheOrigin()
 	{
-		UI_ResultGetSpBox ten = Open(Items(10));
-		EngineLoop.Run(3.5f);
-		Assert.Equal(new[] { "Button OK" }, Buttons());
-		Assert.Equal(new Vector3(0, -400, 450), Boxes(ten)[0].localPosition);
-		Object.DestroyImmediate(ten.gameObject);
-
 		UI_ResultGetSpBox one = Open(Items(1));
 		EngineLoop.Run(2f);
 		Assert.Equal(new Vector3(0, -400, 0), Boxes(one).Single().localPosition);

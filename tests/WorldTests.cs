@@ -46,6 +46,7 @@ public class WorldTests : WorldTestBase
 		Assert.False(Find<OutGameMenu>("OutGameMenu").transform.Find("TopMenu").gameObject.activeSelf);
 		// The spawn blocks input and hides the new icons until they pop in, one after the other.
 		Assert.NotNull(Find<Collider>("FrontalCollider"));
+		Assert.Equal("Area is covered by FrontalCollider, which takes the tap", EngineLoop.Click("Area"));
 		Assert.Null(Find<UIButton>("Button (btn_back)"));
 		Assert.Equal(Vector3.zero, Areas()[1].transform.localScale);
 		Assert.False(Areas()[5].gameObject.activeSelf);
@@ -63,6 +64,7 @@ public class WorldTests : WorldTestBase
 		Assert.True(GlobalDataManager.I.m_CommonSaveData.read.IsAreaSpawn(9));
 		Assert.Equal(9, GlobalDataManager.I.m_CurrentArea.areaId);
 		Assert.Equal("A new area has appeared!", Find<UILabel>("m_LabelBody").text);
+		Assert.Equal("Area is covered by FrontalCollider, which takes the tap", EngineLoop.Click("Area"));
 		Click("Button Talk");
 		Assert.Equal("From here on, HARD mode quests are open too.", Find<UILabel>("m_LabelBody").text);
 		Assert.Null(Find<UIButton>("Button (btn_back)"));
@@ -71,6 +73,9 @@ public class WorldTests : WorldTestBase
 		Assert.NotNull(Find<UIButton>("Button (btn_back)"));
 		Assert.Null(Find<Collider>("FrontalCollider"));
 		Assert.NotNull(Find<Transform>("BottomMenu"));
+		Click("Area");
+		EngineLoop.Run(0.5f);
+		Assert.Equal(OutGameManager.Scene.Area, OutGameManager.I.CurrentScene);
 	}
 
 	[Fact]

@@ -52,8 +52,10 @@ namespace SocketIOClient
 			m_Socket.OnDisconnected += (s, reason) => Post(OnClosed);
 			m_Socket.OnError += (s, error) => Post(() => RaiseError(error, null));
 			m_Socket.OnAny((name, context) => {
-				var text = context.GetValue<JsonElement>(0);
-				var message = new EventMessage { Event = name, MessageText = text.ValueKind == JsonValueKind.String ? text.GetString() : text.GetRawText() };
+				// The event's name then its values, as sent; an event without a value gives an empty text.
+				JsonElement values = JsonDocument.Parse(context.RawText).RootElement;
+				JsonElement text = values.GetArrayLength() > 1 ? values[1] : default(JsonElement);
+				var message = new EventMessage { Event = name, MessageText = text.ValueKind == JsonValueKind.String ? text.GetString() : text.ValueKind == JsonValueKind.Undefined ? string.Empty : text.GetRawText() };
 				Post(() => {
 					if (m_Opened) {
 						RaiseMessage(message);

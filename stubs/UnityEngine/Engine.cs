@@ -41,8 +41,6 @@ namespace UnityEngine
 		private static System.Random s_Random = new System.Random();
 
 		public static float value { get { return (float)s_Random.NextDouble(); } }
-
-		public static void InitState(int seed) { s_Random = new System.Random(seed); }
 	}
 
 	public static class Application
@@ -144,7 +142,6 @@ namespace UnityEngine
 	{
 		[SerializeField] private AnimationClip[] m_Clips = new AnimationClip[0];
 		private string m_Playing;
-		private float m_StartTime;
 
 		public void AddClip(AnimationClip clip, string newName)
 		{
@@ -153,9 +150,11 @@ namespace UnityEngine
 			m_Clips[m_Clips.Length - 1] = clip;
 		}
 
+		/// <summary>A placeholder's clip named with "*" answers every name it matches.</summary>
 		public AnimationClip GetClip(string clipName)
 		{
-			return Array.Find(m_Clips, c => c.name == clipName);
+			return Array.Find(m_Clips, c => c.name == clipName)
+				?? Array.Find(m_Clips, c => c.name.Contains('*') && System.Text.RegularExpressions.Regex.IsMatch(clipName, "^" + System.Text.RegularExpressions.Regex.Escape(c.name).Replace("\\*", ".*") + "$"));
 		}
 
 		public bool Play(string clipName)
@@ -164,17 +163,10 @@ namespace UnityEngine
 				return false;
 			}
 			m_Playing = clipName;
-			m_StartTime = Time.time;
 			return true;
 		}
 
 		public void CrossFade(string clipName) { Play(clipName); }
-
-		public bool IsPlaying(string clipName)
-		{
-			AnimationClip clip = GetClip(clipName);
-			return m_Playing == clipName && clip != null && Time.time - m_StartTime < clip.length;
-		}
 
 		internal override void CopyEngineState(Component source)
 		{

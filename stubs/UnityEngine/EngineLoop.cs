@@ -39,7 +39,8 @@ namespace UnityEngine
 
 		/// <summary>
 		/// What the UI camera does on a tap of the K-th active object of that name: it gets
-		/// OnClick, if its collider takes clicks, then a frame runs. Returns why it could not.
+		/// OnClick, if its collider takes clicks and no collider covering the screen lies in front
+		/// of it, then a frame runs. Returns why it could not.
 		/// </summary>
 		public static string Click(string name, int nth = 1)
 		{
@@ -51,9 +52,30 @@ namespace UnityEngine
 			if (collider != null && !collider.enabled) {
 				return name + " does not take clicks";
 			}
+			GameObject cover = Roots.SelectMany(DrawOrder).SkipWhile(o => !ReferenceEquals(o, target)).Skip(1).FirstOrDefault(o => {
+				Collider c = o.GetComponent<Collider>();
+				return c != null && c.enabled && c.m_CoversScreen;
+			});
+			if (cover != null) {
+				return name + " is covered by " + cover.name + ", which takes the tap";
+			}
 			target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
 			Frame();
 			return null;
+		}
+
+		/// <summary>The active objects from back to front: the hierarchy depth first, as it is drawn.</summary>
+		private static IEnumerable<GameObject> DrawOrder(GameObject obj)
+		{
+			if (!obj.activeInHierarchy) {
+				yield break;
+			}
+			yield return obj;
+			foreach (Transform child in obj.transform) {
+				foreach (GameObject o in DrawOrder(child.gameObject)) {
+					yield return o;
+				}
+			}
 		}
 
 		/// <summary>

@@ -53,7 +53,6 @@ namespace UnityEngine
 		}
 
 		public Animation animation { get { return GetComponent<Animation>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
 
 		public void SetActive(bool value)
 		{
@@ -189,11 +188,6 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
 
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			m_GameObject.SendMessage(methodName, value, options);
-		}
-
 		/// <summary>The state a copy takes over besides the serialized fields.</summary>
 		internal virtual void CopyEngineState(Component source) { }
 
@@ -231,6 +225,9 @@ namespace UnityEngine
 	{
 		private bool m_Enabled = true;
 
+		/// <summary>Covers the whole screen, so that it takes every tap on what lies behind it.</summary>
+		internal bool m_CoversScreen;
+
 		public bool enabled
 		{
 			get { return m_Enabled; }
@@ -240,6 +237,7 @@ namespace UnityEngine
 		internal override void CopyEngineState(Component source)
 		{
 			m_Enabled = ((Collider)source).m_Enabled;
+			m_CoversScreen = ((Collider)source).m_CoversScreen;
 		}
 	}
 

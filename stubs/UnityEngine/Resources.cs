@@ -4,7 +4,8 @@
 // fields filled with blank child objects as the engine's deserializer would leave them. The
 // game's prefab notes (Resources/Prefabs.json, by path, or by a path's start ending in "*")
 // name the objects, choose the component of an abstract field, add components, point fields at
-// other prefabs, wire the buttons and give clips, where the game's code depends on them.
+// other prefabs, wire the buttons, mark the colliders that cover the screen and give clips, where
+// the game's code depends on them.
 // GUI records the controls drawn in OnGUI; the host presses a button by its caption or types
 // into the text field.
 using System;
@@ -161,6 +162,9 @@ namespace UnityEngine
 						Fill(part, obj, note.Name + "/", objects, fields, default(JsonElement), 1);
 					}
 				}
+			}
+			if (note.Value.TryGetProperty("coversScreen", out value)) {
+				obj.GetComponent<Collider>().m_CoversScreen = value.GetBoolean();
 			}
 			if (note.Value.TryGetProperty("send", out value)) {
 				if (obj.GetComponent<Collider>() == null) {

@@ -29,9 +29,6 @@ namespace UnityEngine
 			set { SetParent(value, true); }
 		}
 
-		public int childCount { get { return m_Children.Count; } }
-		public Transform GetChild(int index) { return m_Children[index]; }
-
 		public Transform Find(string childName)
 		{
 			return m_Children.Find(c => c.name == childName);

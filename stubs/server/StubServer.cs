@@ -10,7 +10,7 @@ using System.Net.Sockets;
 using System.Text.Json;
 using System.Threading.Tasks;
 
-public sealed class StubServer : IDisposable
+public sealed class StubServer
 {
 	private readonly string m_DataFolder;
 	private HttpListener m_Listener;
@@ -27,8 +27,6 @@ public sealed class StubServer : IDisposable
 
 	/// <summary>The address to give the game, ending with "/".</summary>
 	public string Url { get { return "http://127.0.0.1:" + m_Port + "/"; } }
-
-	public bool IsRunning { get { return m_Listener != null; } }
 
 	/// <summary>Starts answering; after a Stop it starts again on the same port.</summary>
 	public void Start()
@@ -50,8 +48,6 @@ public sealed class StubServer : IDisposable
 			m_Listener = null;
 		}
 	}
-
-	public void Dispose() { Stop(); }
 
 	private async Task Serve(HttpListener listener)
 	{
