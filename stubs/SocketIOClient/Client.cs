@@ -53,9 +53,13 @@ namespace SocketIOClient
 			m_Socket.OnError += (s, error) => Post(() => RaiseError(error, null));
 			m_Socket.OnAny((name, context) => {
 				// The event's name then its values, as sent; an event without a value gives an empty text.
-				JsonElement values = JsonDocument.Parse(context.RawText).RootElement;
-				JsonElement text = values.GetArrayLength() > 1 ? values[1] : default(JsonElement);
-				var message = new EventMessage { Event = name, MessageText = text.ValueKind == JsonValueKind.String ? text.GetString() : text.ValueKind == JsonValueKind.Undefined ? string.Empty : text.GetRawText() };
+				var message = new EventMessage { Event = name, MessageText = string.Empty };
+				using (JsonDocument values = JsonDocument.Parse(context.RawText)) {
+					if (values.RootElement.GetArrayLength() > 1) {
+						JsonElement text = values.RootElement[1];
+						message.MessageText = text.ValueKind == JsonValueKind.String ? text.GetString() : text.GetRawText();
+					}
+				}
 				Post(() => {
 					if (m_Opened) {
 						RaiseMessage(message);
