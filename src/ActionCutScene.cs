@@ -155,10 +155,10 @@ public class ActionCutScene : MonoBehaviour
             }
         }
 
-        // Clearing the handle after the callback means a Stop raised from inside the callback
-        // still sees a running load. It then invokes load-complete a second time.
-        Util.SafeInvoke(m_OnLoadComplete);
+        // The handle is cleared before the callback, so a Stop or a new load started from inside
+        // the callback neither fires load-complete again nor loses its handle.
         m_LoadCoroutine = null;
+        Util.SafeInvoke(m_OnLoadComplete);
     }
 
     // キャラを読み込んで生成する
@@ -392,19 +392,22 @@ public class ActionCutScene : MonoBehaviour
     IEnumerator _Play()
     {
         // 再生
-        m_CameraAnim.Play();
+        if (m_CameraAnim != null)
+        {
+            m_CameraAnim.Play();
+        }
         for (int i = 0; i < AnimData.units.Count; i++){
             AnimData.units[i].player.PlayActionPath(AnimData.units[i].actionName);
         }
 
         // 終了待ち
-        while (m_CameraAnim.IsPlaying())
+        while (m_CameraAnim != null && m_CameraAnim.IsPlaying())
         {
             yield return null;
         }
 
-        Util.SafeInvoke(m_OnPlayComplete);
         m_PlayCoroutine = null;
+        Util.SafeInvoke(m_OnPlayComplete);
     }
 
     /// <summary>

@@ -284,7 +284,7 @@ public class ActionObjectTable : ScriptableObject
                 // Once a skip is requested, events stamped later than the triggering event are
                 // dropped. Events sharing its time still run, since skipTime is set only after an
                 // event has been handled.
-                if (0.0F < skipTime && skipTime < e.time ) break;
+                if (0.0F <= skipTime && skipTime < e.time ) break;
 
                 if (!string.IsNullOrEmpty(e.hit.type))
                 {

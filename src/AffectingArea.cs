@@ -499,9 +499,11 @@ public class AffectingArea : AffectingObject
 	protected override void OnChangeSubWeaponType( Player player, int weaponNo, int weaponLevel ) {
 		var t = FindTargetParam( t_ => t_.chara == player );
 		if( t != null ) {
-			// The character effect is rebuilt after a sub-weapon change.
+			// The character effect is rebuilt after a sub-weapon change, only while affected.
 			HideCharaEffect( t );
-			ShowCharaEffect( t );
+			if( t.affectStatus ) {
+				ShowCharaEffect( t );
+			}
 		}
 	}
 }

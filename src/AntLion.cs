@@ -206,7 +206,10 @@ public class AntLion : BreakableObjectBase
             return;
         }
 
-        hitPlayers.Add(player);
+        if (!hitPlayers.Contains(player))
+        {
+            hitPlayers.Add(player);
+        }
     }
 
     protected override void SetupItems()

@@ -73,9 +73,10 @@ public class KingCrabStateIdleWaterDive : CharacterState {
 			if (timer >= 0.5f) {
 				timer = 0;
 				step = Step.Appear;
-				// Resurfaces under the target's x while keeping the original height and depth.
-				// This reads TargetObject without a null check.
-				endPos = new Vector3(owner.TargetObject.myTransform.position.x, defaultPos.y, defaultPos.z);
+				// Resurfaces under the target's x (the original x once the target is gone) while
+				// keeping the original height and depth.
+				float x = owner.TargetObject ? owner.TargetObject.myTransform.position.x : defaultPos.x;
+				endPos = new Vector3(x, defaultPos.y, defaultPos.z);
 				startPos = endPos + Vector3.up * -10;
 				owner.myTransform.position = startPos;
 				Singleton<EffectManager>.I.Create(172, endPos, Quaternion.identity);

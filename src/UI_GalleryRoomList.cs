@@ -13,6 +13,11 @@ public class UI_GalleryRoomList : MonoBehaviour {
 
 
   void CreateGalleryRoomItems( System.Action<int> onButton, int currentRoomNo ) {
+    // Buttons of an earlier Open leave the grid first, so a reopen never adds a second set.
+    foreach ( UI_GalleryRoomListItem old in m_grid.GetComponentsInChildren<UI_GalleryRoomListItem>( true ) ) {
+      old.transform.parent = null;
+      Destroy( old.gameObject );
+    }
     int n = GlobalDataManager.I.m_Player.town.roomMaxNo;
     // Rooms run 0 to roomMaxNo inclusive, all on one line; roomMaxNo 3 gives four buttons.
     m_grid.maxPerLine = n + 1;

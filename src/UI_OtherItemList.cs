@@ -50,6 +50,7 @@ public class UI_OtherItemList : MonoBehaviour
             GameObject.Destroy(item.gameObject);
         }
         m_ListItems.Clear();
+        m_LabelItemNotFound.gameObject.SetActive(false);
 
         this.LoadResouces(
             (textures) => 
@@ -81,12 +82,11 @@ public class UI_OtherItemList : MonoBehaviour
 
                     m_ListItems.Add(uiItem);
                 }
+
+                // Shown once loaded when none of the ids is in the list.
+                m_LabelItemNotFound.gameObject.SetActive(_items.Length == 0);
             }
         );
-
-        // This runs before the asynchronous load finishes, so the label is hidden even if no item
-        // matches.
-        m_LabelItemNotFound.gameObject.SetActive(false);
     }
 
 	/// <summary>

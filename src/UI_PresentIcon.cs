@@ -21,6 +21,7 @@ public class UI_PresentIcon : MonoBehaviour
 			Gold,
 			Aether,
 			Ticket,
+			Crystal,
 		}
 
 		public Type type;
@@ -62,6 +63,7 @@ public class UI_PresentIcon : MonoBehaviour
 	/// </summary>
 	public static IconInfo CreateBuildingIconInfo() { return new IconInfo(IconInfo.Type.Building, null); }
 	public static IconInfo CreateGoldIconInfo() { return new IconInfo(IconInfo.Type.Gold, null); }
+	public static IconInfo CreateCrystalIconInfo() { return new IconInfo(IconInfo.Type.Crystal, null); }
 	public static IconInfo CreateAetherIconInfo() { return new IconInfo(IconInfo.Type.Aether, null); }
 	public static IconInfo CreateTicketIconInfo() { return new IconInfo(IconInfo.Type.Ticket, null); }
 }

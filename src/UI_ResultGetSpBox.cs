@@ -148,7 +148,7 @@ public class UI_ResultGetSpBox : MonoBehaviour
 
         // ジェム・クリスタル・エーテル・チケット
         if ( 0 < rewardInfo.getMoney )      AddListItemData( boxAsset, UI_PresentIcon.CreateGoldIconInfo(),    rewardInfo.getMoney );
-        if ( 0 < rewardInfo.getCrystal )    AddListItemData( boxAsset, UI_PresentIcon.CreateGoldIconInfo(),    rewardInfo.getCrystal );
+        if ( 0 < rewardInfo.getCrystal )    AddListItemData( boxAsset, UI_PresentIcon.CreateCrystalIconInfo(), rewardInfo.getCrystal );
         if ( 0 < rewardInfo.getAether )     AddListItemData( boxAsset, UI_PresentIcon.CreateAetherIconInfo(),  rewardInfo.getAether );
         foreach ( QuestCompleteModel.TicketRewardInfo getTicket in rewardInfo.getTicket )
         {
@@ -166,7 +166,7 @@ public class UI_ResultGetSpBox : MonoBehaviour
     {
         // テクスチャの表示
         m_Icon.gameObject.SetActive(false);
-        GameObject newTextureObj = (GameObject)Instantiate(new GameObject());
+        GameObject newTextureObj = new GameObject();
         newTextureObj.transform.parent = m_IconRoot;
         newTextureObj.transform.localScale = Vector3.one;
         newTextureObj.transform.localPosition = newTextureObj.transform.localPosition + new Vector3(0.0f, 299.0f, 0.0f);

@@ -134,7 +134,7 @@ public class UI_RuneList : MonoBehaviour {
             GameObject.Destroy(row.gameObject);
         }
         m_RuneListRows.Clear();
-
+        m_LabelItemNotFound.gameObject.SetActive(false);
 
         this.LoadResouces(
             (textures) => 
@@ -155,11 +155,11 @@ public class UI_RuneList : MonoBehaviour {
 
                     m_RuneListRows.Add(row);
                 }
+
+                // Shown once loaded when the list holds no rune.
+                m_LabelItemNotFound.gameObject.SetActive(!m_Items.Any(w => IsRune(w.iId)));
             }
         );
-
-        // Hidden before the load finishes, so it is never shown for an empty rune list.
-        m_LabelItemNotFound.gameObject.SetActive(false);
     }
 
 	/// <summary>

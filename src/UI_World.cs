@@ -216,6 +216,11 @@ public class UI_World : UIController {
 		
 		m_WorldAreas.Clear();
 
+		foreach (UI_WorldAreaUnknown item in m_WorldAreaUnknowns) {
+			Destroy(item.gameObject);
+		}
+		m_WorldAreaUnknowns.Clear();
+
 		foreach (AreaModel.Param area in Singleton<GlobalDataManager>.I.m_CurrentWorld.areas) {
 			// None areas are not shown at all.
 			if (area.AreaStatus == AreaModel.Param.Status.None) {

@@ -57,6 +57,8 @@ public class UI_WorldReward : MonoBehaviour
 	
 	public void Open( AreaModel.Param param)
 	{
+		// Textures of an earlier Open are let go before their paths are replaced.
+		CleanUpAssets();
 		m_areaModel = param;
 		// Activate first, because Unity cannot start a coroutine on an inactive object.
 		gameObject.SetActive(true);

@@ -171,5 +171,9 @@ public class ItemListTests : EngineTest
 		Assert.Equal(3, chosen);
 		Click("Button Close");
 		Assert.False(gallery.gameObject.activeSelf);
+
+		gallery.Open(n => chosen = n, 0);
+		rooms = gallery.GetComponentsInChildren<UI_GalleryRoomListItem>();
+		Assert.Equal(new[] { 0f, 200f, 400f, 600f }, rooms.Select(r => r.transform.localPosition.x));
 	}
 }

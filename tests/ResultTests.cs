@@ -179,7 +179,7 @@ public class SpBoxTests : EngineTest
 		// The sixth box on: rows of three, right, centre, left, each row further back.
 		Assert.Equal(new[] { new Vector3(-400, -400, 900), new Vector3(400, -400, 900), new Vector3(0, -400, 1350), new Vector3(-400, -400, 1350), new Vector3(400, -400, 1350) },
 			Boxes(spbox).Skip(5).Select(b => b.localPosition));
-		Assert.Equal(new[] { "icon_card_1002", "icon_weapon_100301", "icon_item_300110", "icon_accessory_501", "icon_advancedjobitem_9001", "icon_fragment_77", "icon_emblem_12", "icon_building_bld_003_01a", "icon_gold", "icon_gold" },
+		Assert.Equal(new[] { "icon_card_1002", "icon_weapon_100301", "icon_item_300110", "icon_accessory_501", "icon_advancedjobitem_9001", "icon_fragment_77", "icon_emblem_12", "icon_building_bld_003_01a", "icon_gold", "icon_crystal" },
 			spbox.transform.Find("m_IconRoot").GetComponentsInChildren<UISprite>().Select(s => s.spriteName));
 
 		Click("Button Next");
