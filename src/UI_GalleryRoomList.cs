@@ -25,8 +25,8 @@ public class UI_GalleryRoomList : MonoBehaviour {
       GameObject item = Instantiate( itemPrefab ) as GameObject;
       item.transform.parent = m_grid.transform;
       // Setting parent keeps world transform, so local position and scale are reset.
-      item.transform.localPosition = new Vector3( 0.0f, 0.0f, 0.0f );
-      item.transform.localScale = new Vector3( 1.0f, 1.0f, 1.0f );
+      item.transform.localPosition = Vector3.zero;
+      item.transform.localScale = Vector3.one;
       item.GetComponent<UI_GalleryRoomListItem>().Open(
           i, i == currentRoomNo, onButton );
     }

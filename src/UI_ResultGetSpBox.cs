@@ -220,7 +220,7 @@ public class UI_ResultGetSpBox : MonoBehaviour
 	private void AddListItemData(UnityEngine.Object boxAsset, UI_PresentIcon.IconInfo info, int num = -1)
 	{
 		// Clones the parent of m_Icon as a template, so each reward gets its own icon object.
-		GameObject newIconObj = (GameObject)Instantiate(((Component)m_Icon.transform.parent).gameObject);
+		GameObject newIconObj = Instantiate(m_Icon.transform.parent.gameObject);
 		newIconObj.transform.parent = m_IconRoot;
 		newIconObj.transform.localScale = Vector3.one;
 		newIconObj.transform.localPosition = Vector3.zero;
@@ -583,7 +583,7 @@ public class UI_ResultGetSpBox : MonoBehaviour
 			float delay = UnityEngine.Random.value * randomWaitSec;
 			// Plays the drop sound only for boxes 0, 3, 6 and 9, so the sound does not stack once
 			// per box.
-			StartCoroutine(currentAnimationList[i].PlayDropAnimation(delay, i % 3 == 0));
+			StartCoroutine(currentAnimationList[i].PlayDropAnimation(delay, i % cullingSE == 0));
 
 			Animation anim = currentAnimationList[i].treasureBox.animation;
 			// The wait is the longest DROP clip plus its random delay. Every box prefab must have
