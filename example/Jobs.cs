@@ -8,7 +8,7 @@ using System.Text;
 using System.Text.Json;
 using UnityEngine;
 
-public partial class Jobs
+public class Jobs
 {
 	private readonly JsonElement m_Input;
 
